@@ -118,9 +118,7 @@ public class MateAggressiveScript : MonoBehaviour {
 		// base of 20 health gives 40, and at level 7 an attack of 5 gives 10.
 		maxHealth = Mathf.CeilToInt(initHealth * (1.0f + ((playerLevel - 1) / 10.0f)));
 		attackDamage = Mathf.CeilToInt(initAttack * (1.0f + ((playerLevel - 1) / 6.0f)));
-		// This uses myLevel as it stood before this call, since myLevel is only updated below and
-		// only for puppies.
-		movementSpeed = initMovementSpeed + ((myLevel - 1) / 100.0f);
+		movementSpeed = initMovementSpeed + ((playerLevel - 1) / 100.0f);
 		dead = false;// Reset his health
 		
 		if(tag == "Puppy"){ // Only for the puppies, scale them up

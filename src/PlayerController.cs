@@ -285,8 +285,7 @@ public class PlayerController : MonoBehaviour
 				DoTrick(Random.Range(0, 4));
 			}
 			
-			// Cleared every frame, so Jump only passes its isGrounded check if something sets it
-			// back to true.
+			// Cleared every frame and set again while the ray below finds the ground.
 			isGrounded = false;
 			
 			Ray ray = new Ray(rayPosition.position, -myTransform.up);
@@ -294,6 +293,7 @@ public class PlayerController : MonoBehaviour
 			float distanceToCheck = 3f;
 			if(Physics.Raycast(ray, out rayHit, distanceToCheck) && rayHit.transform.tag == "Ground")
 			{
+				isGrounded = true;
 				canDoTrick = false;
 			}
 			
@@ -849,8 +849,8 @@ public class PlayerController : MonoBehaviour
 	
 	void StopRunning()
 	{
-		// The walking multiplier rises with level. For example, level 61 gives 1 + 60/60 = 2.
-		forceMultiplier = 1f + ((float)(curLevel-1)/60f);
+		// The walking multiplier rises with level, as in SetSize. For example, level 61 gives 1 + 60/100 = 1.6.
+		forceMultiplier = 1f + ((float)(curLevel-1)/100f);
 		isRunning = false;
 		audio.volume = .2f;
 		float camFOV = playerCamera.fieldOfView;

@@ -14,10 +14,11 @@ public class SkillButton : MonoBehaviour {
 	}
 	
 	public bool InUseSkill () {
-		// A skill is usable only once the timer has gone below zero. Using it restarts the
-		// cooldown at coolTimeMax.
-		if (coolTime < 0.0f) {
+		// A skill is usable once the timer has run out. Using it restarts the cooldown at
+		// coolTimeMax.
+		if (coolTime <= 0.0f) {
 			coolTime = coolTimeMax;
+			isCooling = true;
 			return true;
 		}
 		
