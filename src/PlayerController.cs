@@ -1137,7 +1137,6 @@ public class PlayerController : MonoBehaviour
 		EnemyAggressiveScript enemyAggroScript = biteObject.GetComponent<EnemyAggressiveScript>();
 		if(!enemyAggroScript.dead)
 		{
-			LockOnToEnemy(biteObject);
 			mouthCollider.enabled = false;
 			bool superBite = false;
 			// !canJump holds for the first second after a jump, so a perfect pounce is a running
@@ -1161,6 +1160,8 @@ public class PlayerController : MonoBehaviour
 				SimManager.instance.MakeAnnouncement("Perfect Pounce!");
 				Invoke("PounceFinish", .5f);
 			}
+			// Locking on stops running, so it comes after the pounce check reads isRunning.
+			LockOnToEnemy(biteObject);
 			if(enemyAggroScript.Bitten(attackDamage, false, superBite, false))
 			{
 				SimManager.instance.UpdateTargetEnemy(biteObject, enemyAggroScript.enemyName, enemyAggroScript.GetCurHealthPercentage());
