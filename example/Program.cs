@@ -112,11 +112,12 @@ string Status()
 	SimManager sim = scene.sim;
 	Transform body = scene.player.transform;
 	GameObject panel = scene["TargetPanel"];
-	return string.Format("t={0:F2} pos={1} yaw={2:F1} health={3:F0} energy={4:F0} water={5:F0} level={6} exp={7} announce=\"{8}\" target={9}",
+	return string.Format("t={0:F2} pos={1} yaw={2:F1} clip={10} health={3:F0} energy={4:F0} water={5:F0} level={6} exp={7} announce=\"{8}\" target={9}",
 		Time.time, body.position, body.eulerAngles.y, GameScene.Get<float>(sim, "curHealth"), GameScene.Get<float>(sim, "curEnergy"),
 		GameScene.Get<float>(sim, "curWater"), GameScene.Get<int>(sim, "curLevel"), GameScene.Get<int>(sim, "curExperience"),
 		scene["Announcement"].GetComponent<UILabel>().text,
-		panel.activeSelf ? scene["TargetName"].GetComponent<UILabel>().text + " " + scene["TargetHealth"].GetComponent<UISlider>().sliderValue.ToString("F2") : "-");
+		panel.activeSelf ? scene["TargetName"].GetComponent<UILabel>().text + " " + scene["TargetHealth"].GetComponent<UISlider>().sliderValue.ToString("F2") : "-",
+		body.GetComponent<Animation>().lastClip ?? "-");
 }
 
 GameObject Object(string name)
