@@ -154,7 +154,6 @@ public class GameScene
 	{
 		T c = g.AddComponent<T>();
 		c.radius = radius;
-		c.isTrigger = true;
 		c.enabled = enabled;
 		return c;
 	}

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name; }
 
 		public static void Destroy(Object o)
 		{
@@ -85,8 +84,6 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
 				Engine.Send(b, methodName, value == null ? new object[0] : new[] { value });
 		}
-
-		public static GameObject Find(string name) { return all.FirstOrDefault(g => g.name == name && g.active); }
 	}
 
 	public class Component : Object

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
 	[Flags]
-	public enum RigidbodyConstraints { None = 0, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
+	public enum RigidbodyConstraints { None = 0, FreezeRotationX = 16, FreezeRotationZ = 64 }
 
 	public class Rigidbody : Component
 	{
@@ -19,18 +19,12 @@ namespace UnityEngine
 		public bool isKinematic;
 		public bool useGravity = true;
 		public RigidbodyConstraints constraints;
-		public float mass = 1f;
 		public float drag;
 
+		/// <summary>The mass is 1: a force and an acceleration act over the step, an impulse and a velocity change at once.</summary>
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force * Time.deltaTime / mass; break;
-				case ForceMode.Acceleration: velocity += force * Time.deltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
+			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.deltaTime : force;
 		}
 
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
@@ -48,7 +42,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		/// <summary>The bounding sphere's radius, about the transform's position.</summary>
 		public float radius = 0.5f;
 	}
