@@ -849,7 +849,8 @@ public class PlayerController : MonoBehaviour
 	
 	void StopRunning()
 	{
-		// The walking multiplier rises with level, as in SetSize. For example, level 61 gives 1 + 60/100 = 1.6.
+		// The walking multiplier rises with level, as in SetSize. For example, level 61 gives
+		// 1 + 60/100 = 1.6.
 		forceMultiplier = 1f + ((float)(curLevel-1)/100f);
 		isRunning = false;
 		audio.volume = .2f;
