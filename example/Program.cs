@@ -84,7 +84,7 @@ string Call(string[] words)
 		object result;
 		try { result = method.Invoke(script, values); }
 		catch (TargetInvocationException e) { throw e.InnerException; }
-		return method.ReturnType == typeof(void) ? null : words[2] + " -> " + result;
+		return method.ReturnType == typeof(void) ? null : words[2] + " -> " + (result is Array items ? string.Join(" ", items.Cast<object>()) : result);
 	}
 	return "no method " + words[2] + " on " + words[1];
 }
