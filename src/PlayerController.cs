@@ -1217,7 +1217,7 @@ public class PlayerController : MonoBehaviour
 		if(isAlive)
 		{
 			// Cancelling every pending Invoke stops cooldown callbacks from re-enabling acting or
-			// moving after death.
+			// moving after death. ResetState restores what they would have done.
 			CancelInvoke();
 			isAlive = false;
 			mouthCollider.enabled = false;
@@ -1234,11 +1234,21 @@ public class PlayerController : MonoBehaviour
 		iTween.Stop();
 		isAlive = true;
 		canAct = true;
-		isRunning = false;
+		StopRunning();
 		isWalking = false;
 		canRoar = true;
 		canMove = true;
+		// PlayerKilled cancelled the pending cooldowns and switch-offs, so they are done here.
 		CanAttack();
+		CanAttack2();
+		CanJumpAgain();
+		DisableSwipeCollider();
+		EatColliderOn();
+		if(Time.timeScale < 1f)
+		{
+			// A death during a Perfect Pounce: slow motion ends and the prey is released.
+			PounceFinish();
+		}
 		forceMultiplier = 1f + ((float)(curLevel-1)/100f);
 		collider.enabled = true;
 		mouthCollider.enabled = false;

@@ -147,11 +147,16 @@ public class JobTests : SceneTest
 		P.HurtPlayer(30);
 		Assert.Equal(70f, Meter("curHealth"));
 		Assert.Equal(new[] { "-30" }, s["HUD"].GetComponent<HUDText>().Shown());
+		// A death just after eating keeps the eat range working after the respawn.
+		P.ShowEatAction(s["Grass"]);
+		Send("StartEating");
+		while (s["EatButton"].activeSelf) Engine.Frame();
 		P.HurtPlayer(80);
 		Assert.Equal("death", Clip);
 		Assert.False(Of<bool>("isAlive"));
 		s.Wait(3.1f);
 		Assert.True(Of<bool>("isAlive"));
+		Assert.True(On("eatCollider"));
 		Assert.Equal(100f, Meter("curHealth"));
 		Contact("DeathZone");
 		Assert.True(s["Camera"].GetComponent<SmoothFollow>().enabled);
@@ -159,6 +164,27 @@ public class JobTests : SceneTest
 		s.Wait(3.1f);
 		Assert.False(s["Camera"].GetComponent<SmoothFollow>().enabled);
 		Assert.True(Of<bool>("isAlive"));
+		// A death mid-swipe, mid-run and mid-jump, then mid-pounce, leaves nothing locked or running.
+		s.Press(KeyCode.H);
+		s.Press(KeyCode.L);
+		Send("Jump");
+		P.HurtPlayer(200);
+		s.Wait(3.1f);
+		Assert.False(On("swipeCollider"));
+		s.Wait(1f);
+		Assert.Equal(100f, Meter("curEnergy"));
+		s.Press(KeyCode.H);
+		Assert.Equal("swipe", Clip);
+		Send("Jump");
+		Assert.Equal("jump", Clip);
+		s.Wait(1f);
+		s.Press(KeyCode.L);
+		Send("Jump");
+		P.BiteEnemy(Enemy);
+		P.HurtPlayer(200);
+		s.Wait(10.2f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Null(Enemy.transform.parent);
 	}
 
 	[Fact]
