@@ -44,7 +44,7 @@ public class EnemyAggressiveScript : MonoBehaviour {
 	}
 	
 	public float GetCurHealthPercentage(){
-		return (float)curHealth / (float)maxHealth;	
+		return (float)curHealth / maxHealth;	
 	}
 	
 	public void StunEnemy(){

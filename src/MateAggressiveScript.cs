@@ -347,6 +347,6 @@ public class MateAggressiveScript : MonoBehaviour {
 	}
 	
 	public float GetCurHealthPercentage(){
-		return (float)curHealth / (float)maxHealth;	
+		return (float)curHealth / maxHealth;	
 	}
 }

@@ -698,7 +698,7 @@ public class PlayerController : MonoBehaviour
 			canAttack2 = false;
 			// The stack fill is redrawn at swing start. DisableSwipeCollider resets the stack at
 			// 0.3 s, so a full stack lasts for only one swipe.
-			biteStackSprite.fillAmount = (float)stackCount/(float)totalStackForInstakill;
+			biteStackSprite.fillAmount = (float)stackCount/totalStackForInstakill;
 			instaKillParticle.Stop();
 			attack2ParticleEffect.Play();
 			AudioSource.PlayClipAtPoint(attackSoundClip, myTransform.position);
@@ -851,7 +851,7 @@ public class PlayerController : MonoBehaviour
 	{
 		// The walking multiplier rises with level, as in SetSize. For example, level 61 gives
 		// 1 + 60/100 = 1.6.
-		forceMultiplier = 1f + ((float)(curLevel-1)/100f);
+		forceMultiplier = 1f + ((curLevel-1)/100f);
 		isRunning = false;
 		audio.volume = .2f;
 		float camFOV = playerCamera.fieldOfView;
@@ -1090,7 +1090,7 @@ public class PlayerController : MonoBehaviour
 	void ResetStackCount()
 	{
 		stackCount = 0;
-		biteStackSprite.fillAmount = (float)stackCount/(float)totalStackForInstakill;
+		biteStackSprite.fillAmount = (float)stackCount/totalStackForInstakill;
 		instaKillParticle.Stop();
 	}
 	
@@ -1106,7 +1106,7 @@ public class PlayerController : MonoBehaviour
 				stackCount = totalStackForInstakill;
 				instaKillParticle.Play();
 			}
-			biteStackSprite.fillAmount = (float)stackCount/(float)totalStackForInstakill;
+			biteStackSprite.fillAmount = (float)stackCount/totalStackForInstakill;
 		}
 	}
 
@@ -1200,7 +1200,7 @@ public class PlayerController : MonoBehaviour
 		}
 		// The multiplier is cast to int before it multiplies damage. Stack 0 gives 2, stack 5
 		// gives 3 (3.5 truncated), stack 10 gives 5.
-		if(enemyAggroScript.Bitten(attackDamage*(int)(2f + (3f*(float)stackCount/(float)totalStackForInstakill)), true, superHit, false))
+		if(enemyAggroScript.Bitten(attackDamage*(int)(2f + (3f*stackCount/totalStackForInstakill)), true, superHit, false))
 		{
 			SimManager.instance.UpdateTargetEnemy(biteObject, enemyAggroScript.enemyName, enemyAggroScript.GetCurHealthPercentage());
 		}
@@ -1249,7 +1249,7 @@ public class PlayerController : MonoBehaviour
 			// A death during a Perfect Pounce: slow motion ends and the prey is released.
 			PounceFinish();
 		}
-		forceMultiplier = 1f + ((float)(curLevel-1)/100f);
+		forceMultiplier = 1f + ((curLevel-1)/100f);
 		collider.enabled = true;
 		mouthCollider.enabled = false;
 		roarCollider.enabled = false;
@@ -1324,12 +1324,12 @@ public class PlayerController : MonoBehaviour
 		curLevel = myLevel;
 		// Scale grows by 1/60 per level and is clamped to 2. For example, level 31 gives 1.5, and
 		// levels from 61 up give 2.
-		float newSize = Mathf.Clamp(1f + ((float)(myLevel-1)/60f), 1f, 2f);
+		float newSize = Mathf.Clamp(1f + ((myLevel-1)/60f), 1f, 2f);
 		// While running, the multiplier is left alone so the run boost is kept. StopRunning
 		// recomputes it later.
 		if(!isRunning)
 		{
-			forceMultiplier = 1f + ((float)(myLevel-1)/100f);
+			forceMultiplier = 1f + ((myLevel-1)/100f);
 		}
 		myTransform.localScale = new Vector3(newSize, newSize, newSize);
 	}
