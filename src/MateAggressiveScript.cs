@@ -322,13 +322,11 @@ public class MateAggressiveScript : MonoBehaviour {
 	//Animations callers
 	void WalkForward(Vector3 moveSpeeds){
 		myAnimation.CrossFade(walkForwardAnimationName, 0.2f);
-		Vector3 directionVector = myTransform.TransformDirection(moveSpeeds);
 		myTransform.Translate(0, 0, movementSpeed * Time.deltaTime);
 	}
 	
 	void WalkBackward(Vector3 moveSpeeds){
 		myAnimation.CrossFade(walkBackwardAnimationName, 0.2f);
-		Vector3 directionVector = myTransform.TransformDirection(moveSpeeds);
 		myTransform.Translate(0, 0, -movementSpeed * Time.deltaTime);
 	}
 	

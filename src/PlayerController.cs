@@ -689,7 +689,6 @@ public class PlayerController : MonoBehaviour
 	{
 		if(canAct && canAttack2 && isAlive && SimManager.instance.HasEnergy())
 		{
-			string animToCast = attack2ClipName;
 			animationBody.Stop();
 			animationBody.CrossFade(attack2ClipName, .1f);
 			iTween.RotateTo(trickPivotObject, iTween.Hash("z", 1080f, "time", .5f, "easetype", "linear", "islocal", true));
@@ -762,8 +761,7 @@ public class PlayerController : MonoBehaviour
 		{
 			canAct = false;
 			canJump = false;
-			string animToCast = jumpClipName;
-            animationBody.CrossFade(animToCast, .2f);
+            animationBody.CrossFade(jumpClipName, .2f);
 			AudioSource.PlayClipAtPoint(jumpSoundClip, myTransform.position);
 			if(runWaterParticles.isPlaying)
 			{
@@ -930,8 +928,7 @@ public class PlayerController : MonoBehaviour
 		eatObject.transform.parent = mouthCollider.transform;
 		eatObject.GetComponent<EnemyIdleBehavior>().Eaten();
 		eatObject.GetComponent<EnemyEvasiveBehavior>().enabled = false;
-		Vector3 curPosition = mouthTreatPosition.position;
-		eatObject.transform.position = new Vector3(curPosition.x, curPosition.y, curPosition.z);
+		eatObject.transform.position = mouthTreatPosition.position;
 		eatObject.transform.localEulerAngles = mouthTreatPosition.localEulerAngles;
 		// Velocity is cleared only on a non-kinematic body, before it is switched to kinematic.
 		if(!eatObject.rigidbody.isKinematic)
@@ -1122,8 +1119,7 @@ public class PlayerController : MonoBehaviour
 			if(ate.rigidbody.isKinematic)
 			{
 				ate.parent = null;
-				Rigidbody thisRigidbody = ate.rigidbody;
-				thisRigidbody.isKinematic = false;
+				ate.rigidbody.isKinematic = false;
 				ate.eulerAngles = new Vector3(0f, ate.eulerAngles.y, 0f);
 			}
 		}
