@@ -31,7 +31,7 @@ public class EnemyIdleBehavior : MonoBehaviour {
 
 	//MOVEMENT
 	private float moveSpeed = 0.04f;
-	private Tilt titleState  = Tilt.even;
+	private Tilt tiltState  = Tilt.even;
 	private Speed swimSpeed = Speed.normal; // (0-3) where still is 0 negative and fast is 3 positive.
 	[SerializeField] private float normalSpeed = 1.0f; 
 	
@@ -113,11 +113,11 @@ public class EnemyIdleBehavior : MonoBehaviour {
 	void ChangeSpeed(){
 		// The upper bound is exclusive, giving values 0..9. That makes 0-2 normal (30%), 3-8 slow
 		// (60%) and 9 still (10%).
-		int turnProb = Random.Range(0, 10);
-		if(turnProb < 3){
+		int probSpeed = Random.Range(0, 10);
+		if(probSpeed < 3){
 			swimSpeed = Speed.normal;
 		}
-		else if(turnProb >= 3 && turnProb <= 8)
+		else if(probSpeed >= 3 && probSpeed <= 8)
 			swimSpeed = Speed.slow;
 		else
 			swimSpeed = Speed.still;
@@ -225,16 +225,16 @@ public class EnemyIdleBehavior : MonoBehaviour {
 	
 	void Update () {
 		
-		Ray left = new Ray(myTransform.position, myTransform.forward);
-		RaycastHit rightHit;
+		Ray ray = new Ray(myTransform.position, myTransform.forward);
+		RaycastHit rayHit;
 		
 		float distanceToCheck = 2.0f;
 		
 		//Check ahead for objects
-		if(Physics.Raycast(left, out rightHit, distanceToCheck)){
+		if(Physics.Raycast(ray, out rayHit, distanceToCheck)){
 			//We fill hit something - just need to make sure its not water under us. (Although - we can ignore this class layer
-			if (rightHit.transform.tag != "Water" && canTilt) {
-				TiltFish(true, Vector3.Dot(left.direction, rightHit.normal));
+			if (rayHit.transform.tag != "Water" && canTilt) {
+				TiltFish(true, Vector3.Dot(ray.direction, rayHit.normal));
 			}
 		}
 		

@@ -33,7 +33,7 @@ public class FishScript : MonoBehaviour {
 	
 	//MOVEMENT
 	private float moveSpeed = 0.04f;
-    private Tilt titleState = Tilt.even;
+    private Tilt tiltState = Tilt.even;
 	private Speed swimSpeed = Speed.normal; // (0-3) where still is 0 negative and fast is 3 positive.
 	[SerializeField] private float normalSpeed = 1.0f; 
 	

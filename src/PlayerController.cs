@@ -965,8 +965,8 @@ public class PlayerController : MonoBehaviour
 		AudioSource.PlayClipAtPoint(chewSoundClip, myTransform.position);
 		SimManager.instance.EatTreat();
 		// Each fish eaten adds one to the saved DinosEaten counter.
-		int prevEggsEaten = PlayerPrefs.GetInt("DinosEaten");
-		PlayerPrefs.SetInt("DinosEaten", prevEggsEaten+1);
+		int prevDinosEaten = PlayerPrefs.GetInt("DinosEaten");
+		PlayerPrefs.SetInt("DinosEaten", prevDinosEaten+1);
 		mouthHitParticleEffect.Play();
 	}
 	
