@@ -2,11 +2,11 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test for each job of the jobs list, started as the game starts it.</summary>
+/// <summary>One test for each job the game does, started as the game starts it.</summary>
 public class JobTests : SceneTest
 {
 	[Fact]
-	public void Job01_SteerAndDrive()
+	public void SteerAndDrive()
 	{
 		s.Wait(0.5f);
 		Assert.True(Body.position.z > 0.5f);
@@ -19,7 +19,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job02_Bite()
+	public void Bite()
 	{
 		s.Press(KeyCode.J);
 		Assert.Equal("run bite", Clip);
@@ -34,7 +34,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job03_TailSwipe()
+	public void TailSwipe()
 	{
 		s.Press(KeyCode.H);
 		Assert.Equal("swipe", Clip);
@@ -51,7 +51,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job04_Roar()
+	public void Roar()
 	{
 		Vector3 snackAt = s["Snack"].transform.position;
 		s.Press(KeyCode.K);
@@ -70,7 +70,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job05_Run()
+	public void Run()
 	{
 		s.Press(KeyCode.L);
 		Assert.Equal(5f, Of<float>("forceMultiplier"));
@@ -84,7 +84,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job06_TricksAndLevels()
+	public void TricksAndLevels()
 	{
 		Body.position = new Vector3(0f, 20f, 0f);
 		P.LeaveWater();
@@ -106,7 +106,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job07_EatFromTheFloor()
+	public void EatFromTheFloor()
 	{
 		P.ShowEatAction(s["Egg"]);
 		Assert.True(s["EatButton"].activeSelf);
@@ -122,7 +122,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job08_SnapUpPrey()
+	public void SnapUpPrey()
 	{
 		GameObject snack = s["Snack"], fish = s["Fish"];
 		P.HurtPlayer(0);
@@ -142,7 +142,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job09_HurtDieRespawn()
+	public void HurtDieRespawn()
 	{
 		P.HurtPlayer(30);
 		Assert.Equal(70f, Meter("curHealth"));
@@ -188,7 +188,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job10_Water()
+	public void Water()
 	{
 		P.EnterWater();
 		Assert.False(Body.rigidbody.useGravity);
@@ -209,7 +209,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job11_Jump()
+	public void Jump()
 	{
 		Send("FreeCamera");
 		Send("Jump");
@@ -223,7 +223,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job12_Places()
+	public void Places()
 	{
 		Contact("Fossil");
 		Assert.False(s["Fossil"].activeSelf);
@@ -244,7 +244,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job13_LockOn()
+	public void LockOn()
 	{
 		Enemy.transform.position = new Vector3(10f, 3f, 0f);
 		P.BiteEnemy(Enemy);
@@ -258,7 +258,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job14_CameraAndStance()
+	public void CameraAndStance()
 	{
 		Send("FreeCamera");
 		Assert.False(Of<bool>("cameraIsLocked"));
@@ -279,7 +279,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job15_IdleWanderer()
+	public void IdleWanderer()
 	{
 		GameObject snack = s["Snack"];
 		Vector3 start = snack.transform.position;
@@ -298,7 +298,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job16_Fish()
+	public void Fish()
 	{
 		GameObject fish = s["Fish"];
 		FishScript script = fish.GetComponent<FishScript>();
@@ -315,7 +315,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job17_Gates()
+	public void Gates()
 	{
 		s["Gate"].SendMessage("OnTriggerEnter", Body.GetComponent<Collider>());
 		Assert.False(s["Island"].activeSelf);
@@ -338,7 +338,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job18_Grass()
+	public void Grass()
 	{
 		GameObject grass = s["Grass"];
 		Assert.True(Vector3.Distance(grass.transform.position, Body.position) <= 31f);
@@ -349,7 +349,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job19_Companion()
+	public void Companion()
 	{
 		MateAggressiveScript mate = s["Mate"].GetComponent<MateAggressiveScript>();
 		Contact("MateZone");
@@ -364,7 +364,7 @@ public class JobTests : SceneTest
 	}
 
 	[Fact]
-	public void Job20_SkillButton()
+	public void SkillButtonCoolsDown()
 	{
 		SkillButton button = s["SwipeButton"].GetComponent<SkillButton>();
 		UISprite fill = s["SwipeButton"].GetComponent<UISprite>();
