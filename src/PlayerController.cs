@@ -1245,7 +1245,6 @@ public class PlayerController : MonoBehaviour
 			// A death during a Perfect Pounce: slow motion ends and the prey is released.
 			PounceFinish();
 		}
-		forceMultiplier = 1f + ((curLevel-1)/100f);
 		collider.enabled = true;
 		mouthCollider.enabled = false;
 		roarCollider.enabled = false;
